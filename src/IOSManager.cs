@@ -1,0 +1,78 @@
+using Facebook.Unity;
+using System;
+using UnityEngine;
+
+public class IOSManager : MonoBehaviour
+{
+	protected IOSManager()
+	{
+	}
+
+	private void Awake()
+	{
+		// Only the first instance counts the launch and schedules the prompt; duplicates from
+		// reloaded scenes are destroyed.
+		if (IOSManager.instance == null)
+		{
+			IOSManager.instance = this;
+			UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+			PreferenceManager.launchCount++;
+			// The string must match the RateUs method name, since Invoke looks it up by name.
+			base.Invoke("RateUs", 5f);
+			this.ResetNotifications();
+		}
+		else if (IOSManager.instance != this)
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+		}
+	}
+
+	private void RateUs()
+	{
+		// Only an exact count of 8 triggers the prompt, so a count already past 8 never offers it.
+		bool flag = PreferenceManager.launchCount == 8 && !PreferenceManager.didRate;
+		if (flag)
+		{
+			this.ShowRateUs(this.appURL);
+			// Resetting to 3 rather than 0 means the prompt returns after five more launches, when
+			// the count reaches 8 again.
+			PreferenceManager.launchCount = 3;
+		}
+	}
+
+	public void ShowDialogWithOkayButton(string title, string message, string buttonText, DialogCallback callback)
+	{
+	}
+
+	public void ShowDialogWithYesNoButton(string title, string message, string yesText, string noText, DialogCallback callback)
+	{
+	}
+
+	public void ShowRateUs()
+	{
+		this.ShowRateUs(this.appURL);
+	}
+  
+	private void ShowRateUs(string appID)
+	{
+	}
+
+	private float GetiOSVersion()
+	{
+		return 0f;
+	}
+
+	private void SetLocalNotification()
+	{
+	}
+
+	private void ResetNotifications()
+	{
+	}
+
+	public static IOSManager instance = null;
+  
+	public string appURL;
+	public string appstoreDevURL;
+	public string localNotificationMessage;
+}
