@@ -1,6 +1,7 @@
 using Facebook.Unity;
 using System;
 using UnityEngine;
+using DialogCallback = Dialog.Callback;
 
 public class IOSManager : MonoBehaviour
 {
@@ -42,10 +43,12 @@ public class IOSManager : MonoBehaviour
 
 	public void ShowDialogWithOkayButton(string title, string message, string buttonText, DialogCallback callback)
 	{
+		DialogBox.Show(title, message, buttonText, callback);
 	}
 
 	public void ShowDialogWithYesNoButton(string title, string message, string yesText, string noText, DialogCallback callback)
 	{
+		DialogBox.Show(title, message, yesText, noText, callback);
 	}
 
 	public void ShowRateUs()
@@ -55,6 +58,14 @@ public class IOSManager : MonoBehaviour
   
 	private void ShowRateUs(string appID)
 	{
+		this.ShowDialogWithYesNoButton("Rate Us", "Enjoying the game? Please take a moment to rate it.", "Rate", "Later", delegate (bool rate)
+		{
+			if (rate)
+			{
+				PreferenceManager.didRate = true;
+				Application.OpenURL(appID);
+			}
+		});
 	}
 
 	private float GetiOSVersion()

@@ -28,18 +28,14 @@ public class PlayFabManager : MonoBehaviour
     [HideInInspector]
     public string playFabID;
     public static UserAccountInfo LoggedInUserInfo;
-    /// <summary>
-    /// Reading this property throws if playerTitleDataFullName is null, because Split is called on
-    /// it.
-    /// </summary>
     public string playerTitleDataName
     {
         get
         {
             // Split() with no arguments splits on whitespace, so this returns the first word of
             // the full name. For "Ann Lee" it returns "Ann". The setter stores the whole value, so
-            // getting and setting are not symmetric.
-            string[] _managers = playerTitleDataFullName.Split();
+            // getting and setting are not symmetric. No name reads as empty.
+            string[] _managers = (playerTitleDataFullName ?? string.Empty).Split();
             return _managers[0];
         }
         set
@@ -434,10 +430,8 @@ public class PlayFabManager : MonoBehaviour
             Debug.Log("FriendsDialog timespan : " + timeSpend.Hours);
             Debug.Log("FriendsDialog lastFriendDialogDisplayTime : " + lastFriendDialogDisplayTime);
 
-            // TimeSpan.Hours is only the hours component, from 0 to 23, not the total elapsed
-            // hours. A gap of 1 day and 30 minutes gives Hours == 0, so this check fails for that
-            // gap even though more than an hour has passed.
-            if (timeSpend.Hours >= 1)
+            // TotalHours is the whole elapsed time in hours, days included.
+            if (timeSpend.TotalHours >= 1)
             {
                 UpdateUserData("friendDialogDisplayTime", DateTime.Now.ToString());
                 showFrinedsDialogAfterGame = true;
@@ -685,13 +679,12 @@ public class PlayFabManager : MonoBehaviour
     private void UpdateUserTitleDisplayNameCallBackError(PlayFabError obj)
     {
         Debug.Log("UpdateUserTitleDisplayNameCallBackError : " + obj.ErrorMessage + "\n " + obj.ErrorDetails);
-        // On a name clash the method retries with a random suffix from _0 to _99. The retry is cut
-        // to its first word by UpdateUserTitleDisplayName, so the suffix only survives when the
-        // full name is a single word. This recursion has no retry limit.
+        // On a name clash the method retries the first word with a random suffix from _0 to _99.
+        // This recursion has no retry limit.
         if (obj.ErrorMessage.Equals("Name not available"))
         {
             string randId = "_" + UnityEngine.Random.Range(0, 100);
-            string name = FacebookManager.instance.fbFullName + randId;
+            string name = FacebookManager.instance.facebookName.Split()[0] + randId;
             UpdateUserTitleDisplayName(name);
         }
         else
