@@ -94,6 +94,7 @@ public static class Scenes
         var manager = Add<GameManager>("GameManager");
         manager.wildCardObjectsParentRoot = Make("wildCardObjectsParentRoot");
         manager.wildCardLoader = Add<UISprite>("wildCardLoader", manager.wildCardObjectsParentRoot);
+        manager.wildCardLoader.transform.localPosition = new Vector3(0.5f, -0.5f, 0);
         BuildDialog();
         BuildStore();
         BuildGameOverScreen();

@@ -81,7 +81,7 @@ namespace UnityEngine
             {
                 if (!i.target) { invokes.Remove(i); continue; }
                 if (i.repeat < 0) invokes.Remove(i); else i.time += Math.Max(i.repeat, FrameStep);
-                Send(i.target, i.method);
+                if (i.target.gameObject.activeInHierarchy) Send(i.target, i.method);
             }
             foreach (var co in coroutines.ToList())
                 if (!co.done && !(co.wait is WaitForEndOfFrame) && co.resumeFrame <= frame && Ready(co)) Step(co);
