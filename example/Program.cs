@@ -24,7 +24,7 @@ public static class Program
             try { Commands.Execute(line); }
             catch (Exception e) { Console.WriteLine("! " + (e is TargetInvocationException t ? t.InnerException : e).Message); }
             EngineHost.Run(1);
-            PrintScreen();
+            if (!EngineHost.quitRequested) PrintScreen();
         }
     }
 

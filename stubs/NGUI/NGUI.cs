@@ -18,10 +18,7 @@ public class UIBasicSprite : UIWidget
     public float fillAmount = 1;
 }
 
-public class UISprite : UIBasicSprite
-{
-    public string spriteName;
-}
+public class UISprite : UIBasicSprite { }
 
 public class UI2DSprite : UIBasicSprite
 {

@@ -87,7 +87,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 1;
 
         float HalfWidth => orthographicSize * Screen.width / Screen.height;

@@ -126,9 +126,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(GameObject go, MonoBehaviour only = null)
+        internal static void StopCoroutines(GameObject go)
         {
-            foreach (var co in coroutines.Where(c => c.owner.gameObject == go && (only is null || c.owner == only))) co.done = true;
+            foreach (var co in coroutines.Where(c => c.owner.gameObject == go)) co.done = true;
         }
 
         internal static void RequestLoad(int index, AsyncOperation op) => pendingLoad = (index, op);
@@ -215,7 +215,7 @@ namespace UnityEngine
         {
             bool wasBuilding = building;
             building = true;
-            var copy = new GameObject(source.name) { layer = source.layer, tag = source.tag };
+            var copy = new GameObject(source.name) { layer = source.layer };
             building = wasBuilding;
             if (!source.activeSelf) copy.SetActive(false);
             copy.transform.localPosition = source.transform.localPosition;
@@ -250,7 +250,7 @@ namespace UnityEngine
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 for (var t = pair.Key.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if ((f.IsPublic || t.Assembly == typeof(EngineHost).Assembly || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized)
+                        if ((f.IsPublic || t.Assembly == typeof(EngineHost).Assembly || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
                             f.SetValue(pair.Value, Remap(f.GetValue(pair.Key)));
         }
 

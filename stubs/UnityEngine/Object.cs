@@ -54,7 +54,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public bool activeSelf { get; private set; } = true;
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -103,10 +102,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -131,7 +127,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Invocation(this, methodName, Time.time + time, -1));
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             EngineHost.invokes.Add(new EngineHost.Invocation(this, methodName, Time.time + time, repeatRate));
-        public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.target == this);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -146,8 +141,6 @@ namespace UnityEngine
             EngineHost.Step(co);
             return co;
         }
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(gameObject, this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class Transform : Component, IEnumerable

@@ -27,13 +27,12 @@ namespace UnityEngine
     }
 
     /// <summary>file:// reads a file; other addresses go to the stand-in server registered for their host.</summary>
-    public class WWW : YieldInstruction, IDisposable
+    public class WWW : YieldInstruction
     {
         public string url { get; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public string text => bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes);
         internal override bool Waiting => !isDone;
 
         public WWW(string url)
@@ -64,7 +63,6 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-        public void Dispose() { }
     }
 
     public class WWWForm
