@@ -684,7 +684,7 @@ public class PlayFabManager : MonoBehaviour
         if (obj.ErrorMessage.Equals("Name not available"))
         {
             string randId = "_" + UnityEngine.Random.Range(0, 100);
-            string name = FacebookManager.instance.facebookName.Split()[0] + randId;
+            string name = FacebookManager.instance.facebookName?.Split()[0] + randId;
             UpdateUserTitleDisplayName(name);
         }
         else
