@@ -1242,10 +1242,7 @@ public class PlayFabManager : MonoBehaviour
         leaderboardAroundPlayer.Shuffle();
         Debug.Log("GetLeaderboardAroundCurrentUserSuccess : " + leaderboardAroundPlayer.Count);
         List<PlayerLeaderboardEntry> opponents = new List<PlayerLeaderboardEntry>();
-        // This assigns the same list instance, not a copy. Removing the local player below also
-        // removes them from leaderboardAroundPlayer, which GetPlayerBelowMeFromLeaderboard reads
-        // later.
-        opponents = leaderboardAroundPlayer;
+        opponents.AddRange(leaderboardAroundPlayer);
         var localPlayer = opponents.Find(p => p.PlayFabId == playFabID);
         // If the local player is not on the board, Find returns null and Remove(null) just returns
         // false, so the list is unchanged.

@@ -102,6 +102,11 @@ public class LoginTests : GameTest
 
         string opponent = (string)Run("PlayFabManager.GetPlayerBelowMeFromLeaderboard");
         Assert.Contains(opponent, GameManager.instance.players.Select(p => p.playFabID));
+        var board = Manager.leaderboardAroundPlayer;
+        int position = board.Single(e => e.PlayFabId == Manager.playFabID).Position;
+        Assert.Equal(board.Find(e => e.Position == position - 1)?.PlayFabId ?? "", (string)Run("PlayFabManager.GetPlayerAboveMeFromLeaderboard"));
+        Assert.Equal(board.Count - 1, GameManager.instance.players.Count(p => p.type == PlayerType.AI));
+        Assert.DoesNotContain(GameManager.instance.players, p => p.type == PlayerType.AI && p.playFabID == Manager.playFabID);
         string facebookID = null;
         System.Action<bool, string, string, string> fetched = (found, id, name, playFabId) => facebookID = id;
         PlayFabManager.OnFetchedOpponentFacebookIDEvent += fetched;
