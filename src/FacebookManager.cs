@@ -42,7 +42,8 @@ public class FacebookManager : MonoBehaviour {
 		yield return www;
 
 		if (string.IsNullOrEmpty (www.error)) {
-			profilePic = Sprite.Create (www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2 (.5f, .5f), 200f);
+			Texture2D texture = www.texture;
+			profilePic = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (.5f, .5f), 200f);
 		}
 	}
 

@@ -496,10 +496,9 @@ public class PlayFabManager : MonoBehaviour
             if (result.FunctionResult == null) 
             {
                 Debug.LogError("AddCreditsToOtherPlayer Error : result.FunctionResult is null");
+                return;
             }
 
-            // If FunctionResult is null, the error above is logged but execution continues, and
-            // TryGetValue on a null jsonResult then throws.
             JsonObject jsonResult = (JsonObject)result.FunctionResult;
             for (int i = 0; i < result.Logs.Count; i++)
             {

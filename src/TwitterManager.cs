@@ -91,7 +91,8 @@ public class TwitterManager : MonoBehaviour
 			url = "file://" + Application.persistentDataPath +"/"+ imageName;
 		}
         Debug.Log("Tweet tweetImage url " + url);
-		Twitter.Compose (session, tweetImage? url: null, "Hey check this " + gameName + " out " + appStoreBitlyLink, new string[]{"#" + hashTag}, (tweetId) =>
+		// The screenshot is written at the end of the frame, so the composer opens after it.
+		StartCoroutine(AtEndOfFrame(() => Twitter.Compose (session, tweetImage? url: null, "Hey check this " + gameName + " out " + appStoreBitlyLink, new string[]{"#" + hashTag}, (tweetId) =>
 			{
 				Debug.Log ("Tweet Success, tweetId=" + tweetId);
                 if (Game.WildCardTweetAndEarnCredit)
@@ -117,8 +118,13 @@ public class TwitterManager : MonoBehaviour
 			{
 				Debug.Log("Tweet Compose cancelled");
 			}
-		);
+		)));
 	}
+    IEnumerator AtEndOfFrame(System.Action action)
+    {
+        yield return new WaitForEndOfFrame();
+        action();
+    }
     IEnumerator RewardNow(float delay, int reward)
     {
         yield return new WaitForSeconds(delay);

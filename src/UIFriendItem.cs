@@ -54,8 +54,9 @@ public class UIFriendItem : MonoBehaviour {
         // On an error the loader stays visible and the picture is not changed.
         if (string.IsNullOrEmpty(www.error))
         {
-            Rect rect = new Rect(0, 0, www.texture.width, www.texture.height);
-            profilePic.sprite2D = Sprite.Create(www.texture, rect, new Vector2(.5f, .5f), 200f);
+            Texture2D texture = www.texture;
+            Rect rect = new Rect(0, 0, texture.width, texture.height);
+            profilePic.sprite2D = Sprite.Create(texture, rect, new Vector2(.5f, .5f), 200f);
 			loader.SetActive(false);
         }
     }

@@ -19,6 +19,11 @@ public class UIFriendsPanel : MonoBehaviour {
     {
 		PlayFabManager.OnGetFriensList += OnGetFriensListEvent;
     }
+
+    void OnDisable()
+    {
+		PlayFabManager.OnGetFriensList -= OnGetFriensListEvent;
+    }
 	
 	public void Init()
 	{
@@ -34,7 +39,7 @@ public class UIFriendsPanel : MonoBehaviour {
 
 	public void AddCreditsToOtherPlayer(GameObject item, string otherPlayerPlayfabID, int amount)
     {
-		PlayFabManager.instance.AddCreditsToOtherPlayer(otherPlayerPlayfabID, 5);
+		PlayFabManager.instance.AddCreditsToOtherPlayer(otherPlayerPlayfabID, amount);
 		// DestroyImmediate removes the row now, so Reposition and the count below no longer
 		// include it.
 		DestroyImmediate(item);

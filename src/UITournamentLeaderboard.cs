@@ -30,6 +30,9 @@ public class UITournamentLeaderboard : MonoBehaviour {
 		Init ();
 	}
 
+	void OnDisable () {
+		PlayFabManager.OnGetWeeklyLeaderboardResult -= OnGetWeeklyLeaderboardResultEvent;
+	}
 
 
 	public void Init () {

@@ -57,6 +57,9 @@ public class UITournamentLeaderboardItem : MonoBehaviour {
 		var userDataRequest = new GetUserDataRequest { PlayFabId = player.PlayFabId, Keys = new List<string>() {"facebookID"}  };
 
 		PlayFabClientAPI.GetUserData (userDataRequest, (result) => {
+			if (this == null) {
+				return;
+			}
 			UserDataRecord buffer;
 			result.Data.TryGetValue ("facebookID", out buffer);
 
@@ -101,8 +104,9 @@ public class UITournamentLeaderboardItem : MonoBehaviour {
 		yield return www;
 
 		if (string.IsNullOrEmpty (www.error)) {
-			Rect rect = new Rect (0, 0, www.texture.width, www.texture.height);
-			profilePic.sprite2D = Sprite.Create (www.texture, rect, new Vector2 (0.5f, 0.5f), 200f);
+			Texture2D texture = www.texture;
+			Rect rect = new Rect (0, 0, texture.width, texture.height);
+			profilePic.sprite2D = Sprite.Create (texture, rect, new Vector2 (0.5f, 0.5f), 200f);
 
 			loader.SetActive (false);
 		}    

@@ -42,6 +42,8 @@ public class SocialTests : GameTest
     {
         LoginToFacebook("10001");
         Run("show friendsPanel");
+        Run("hide friendsPanel");
+        Run("show friendsPanel");
         Run("UIFriendsPanel.Init");
 
         var rows = Object.FindObjectsOfType<UIFriendItem>();
@@ -95,6 +97,8 @@ public class SocialTests : GameTest
         Assert.StartsWith("Tournament ends on ", board.nextResetTimeLable.text);
 
         Run("hide UITournamentLeaderboard");
+        Commands.Execute("show UITournamentLeaderboard");
+        Commands.Execute("hide UITournamentLeaderboard");
         Run("show UITournamentLeaderboard");
         Assert.Equal(4, board.table.transform.childCount);
     }

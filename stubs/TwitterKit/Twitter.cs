@@ -47,10 +47,12 @@ namespace TwitterKit.Unity
         public static void Compose(TwitterSession session, string imageUri, string text, string[] hashtags,
             Action<string> successCallback, Action<ApiError> failureCallback, Action cancelCallback)
         {
+            // The composer reads the image when it is opened.
+            bool imageMissing = imageUri != null && !File.Exists(new Uri(imageUri).LocalPath);
             EngineHost.Later(() =>
             {
                 if (session == null) { failureCallback(new ApiError { code = 2, message = "No session" }); return; }
-                if (imageUri != null && !File.Exists(new Uri(imageUri).LocalPath)) { failureCallback(new ApiError { code = 3, message = "Image not found: " + imageUri }); return; }
+                if (imageMissing) { failureCallback(new ApiError { code = 3, message = "Image not found: " + imageUri }); return; }
                 Console.WriteLine("[twitter] @" + session.userName + " tweets: " + text + " " + string.Join(" ", hashtags) + (imageUri != null ? " [image " + imageUri + "]" : ""));
                 successCallback(DateTime.UtcNow.Ticks.ToString());
             });

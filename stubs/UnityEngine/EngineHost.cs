@@ -16,6 +16,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> toDestroy = new List<Object>();
         static readonly List<(int frame, Action action)> later = new List<(int, Action)>();
+        static readonly List<Action> endOfFrame = new List<Action>();
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly Dictionary<string, Func<string, byte[]>> webServers = new Dictionary<string, Func<string, byte[]>>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -42,6 +43,7 @@ namespace UnityEngine
         public static void RegisterWebServer(string host, Func<string, byte[]> serve) => webServers[host] = serve;
         internal static Func<string, byte[]> WebServer(string host) => webServers.TryGetValue(host, out var s) ? s : null;
         internal static void Later(Action action, int frames = 1) => later.Add((frame + frames, action));
+        internal static void AtEndOfFrame(Action action) => endOfFrame.Add(action);
         internal static string SceneName(int index) => scenes[index].name;
         internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 
@@ -49,7 +51,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in objects.ToList()) DestroyNow(go);
-            objects.Clear(); pendingStart.Clear(); invokes.Clear(); coroutines.Clear(); toDestroy.Clear(); later.Clear();
+            objects.Clear(); pendingStart.Clear(); invokes.Clear(); coroutines.Clear(); toDestroy.Clear(); later.Clear(); endOfFrame.Clear();
             exceptions.Clear(); pendingLoad = null; quitRequested = false; Time.time = 0;
             OnReset?.Invoke();
         }
@@ -85,6 +87,7 @@ namespace UnityEngine
             }
             foreach (var co in coroutines.ToList())
                 if (!co.done && !(co.wait is WaitForEndOfFrame) && co.resumeFrame <= frame && Ready(co)) Step(co);
+            foreach (var a in endOfFrame.ToList()) { endOfFrame.Remove(a); Guard(a); }
             foreach (var co in coroutines.ToList())
                 if (!co.done && co.wait is WaitForEndOfFrame) Step(co);
             coroutines.RemoveAll(c => c.done);

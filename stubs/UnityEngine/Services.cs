@@ -120,8 +120,8 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        /// <summary>Writes a blank PNG of the screen's size into persistentDataPath.</summary>
-        public static void CaptureScreenshot(string filename) =>
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+        /// <summary>Writes a blank PNG of the screen's size into persistentDataPath at the end of the frame, as the engine does.</summary>
+        public static void CaptureScreenshot(string filename) => EngineHost.AtEndOfFrame(() =>
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), new Texture2D(Screen.width, Screen.height).EncodeToPNG()));
     }
 }
