@@ -35,8 +35,8 @@ public class PlayFabManager : MonoBehaviour
             // Split() with no arguments splits on whitespace, so this returns the first word of
             // the full name. For "Ann Lee" it returns "Ann". The setter stores the whole value, so
             // getting and setting are not symmetric. No name reads as empty.
-            string[] _managers = (playerTitleDataFullName ?? string.Empty).Split();
-            return _managers[0];
+            string[] words = (playerTitleDataFullName ?? string.Empty).Split();
+            return words[0];
         }
         set
         {
@@ -1034,17 +1034,15 @@ public class PlayFabManager : MonoBehaviour
                 if (GetUserDataValue("RewardedFrom") != null)
                 {
                     string rewardedFromString = GetUserDataValue("RewardedFrom").Value;
-                    string rewardedFromStringLocal = rewardedFromString;
-                    Debug.Log("Got PLAYERDATA_REWARDEDFROM: " + rewardedFromStringLocal);
-                    titleDataRewardedFrom = rewardedFromStringLocal;
+                    Debug.Log("Got PLAYERDATA_REWARDEDFROM: " + rewardedFromString);
+                    titleDataRewardedFrom = rewardedFromString;
                 }
 
                 if (GetUserDataValue("friendDialogDisplayTime") != null)
                 {
                     string lastDialogDisplayTime = GetUserDataValue("friendDialogDisplayTime").Value;
-                    string lastDialogDisplayTimeLocal = lastDialogDisplayTime;
-                    Debug.Log("Got PLAYERDATA_FRIENDDIALOGDISPLAYTIME: " + lastDialogDisplayTimeLocal);
-                    lastFriendDialogDisplayTime = lastDialogDisplayTimeLocal;
+                    Debug.Log("Got PLAYERDATA_FRIENDDIALOGDISPLAYTIME: " + lastDialogDisplayTime);
+                    lastFriendDialogDisplayTime = lastDialogDisplayTime;
                 }
 
                 // A player without a booster record gets the starting set, which is saved before
