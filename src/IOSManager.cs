@@ -31,8 +31,7 @@ public class IOSManager : MonoBehaviour
 	private void RateUs()
 	{
 		// Only an exact count of 8 triggers the prompt, so a count already past 8 never offers it.
-		bool flag = PreferenceManager.launchCount == 8 && !PreferenceManager.didRate;
-		if (flag)
+		if (PreferenceManager.launchCount == 8 && !PreferenceManager.didRate)
 		{
 			this.ShowRateUs(this.appURL);
 			// Resetting to 3 rather than 0 means the prompt returns after five more launches, when
