@@ -114,7 +114,7 @@ public class UIGameOverScreen : MonoBehaviour {
 			// Credits per bingo fall from 5 for 1st place to 1 for 5th and stay at 1 below that.
 			// Example: 3rd place with 2 bingos gives (6 - 3) * 2 = 6.
 			if (standing <= 5) {
-				int diff = 6 - standing;
+				int diff = BASECREDITREWARD - standing;
 				creditsReward = diff * GameManager.instance.localPlayer.totalBingos;
 			} else {
 				creditsReward = 1 * GameManager.instance.localPlayer.totalBingos;
