@@ -60,11 +60,11 @@ public class UITournamentLeaderboardItem : MonoBehaviour {
 			if (this == null) {
 				return;
 			}
-			UserDataRecord buffer;
-			result.Data.TryGetValue ("facebookID", out buffer);
+			UserDataRecord record;
+			result.Data.TryGetValue ("facebookID", out record);
 
-			if (buffer != null) {
-				string facebookID = buffer.Value;
+			if (record != null) {
+				string facebookID = record.Value;
 				ShowProfilePictureAndName (playfabID, facebookID);
 			} else {
 				gameObject.SetActive (false);
