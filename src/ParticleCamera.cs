@@ -69,6 +69,6 @@ public class ParticleCamera : MonoBehaviour {
 		// Uses the same conversion as ShowClip, so the tween ends over the target UI element.
 		Vector3 goalPos = uiCamera.WorldToScreenPoint(target.position);
         Vector3 goalWorldPos = particleCamera.ScreenToWorldPoint(goalPos);
-		GoKitTweenExtensions.positionTo(clip.transform, duration, goalWorldPos, false);		
+		clip.transform.positionTo(duration, goalWorldPos, false);		
 	}
 }
