@@ -13,18 +13,18 @@ public class IOSManager : MonoBehaviour
 	{
 		// Only the first instance counts the launch and schedules the prompt; duplicates from
 		// reloaded scenes are destroyed.
-		if (IOSManager.instance == null)
+		if (instance == null)
 		{
-			IOSManager.instance = this;
-			UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+			instance = this;
+			DontDestroyOnLoad(gameObject);
 			PreferenceManager.launchCount++;
 			// The string must match the RateUs method name, since Invoke looks it up by name.
-			base.Invoke("RateUs", 5f);
-			this.ResetNotifications();
+			Invoke("RateUs", 5f);
+			ResetNotifications();
 		}
-		else if (IOSManager.instance != this)
+		else if (instance != this)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
@@ -33,7 +33,7 @@ public class IOSManager : MonoBehaviour
 		// Only an exact count of 8 triggers the prompt, so a count already past 8 never offers it.
 		if (PreferenceManager.launchCount == 8 && !PreferenceManager.didRate)
 		{
-			this.ShowRateUs(this.appURL);
+			ShowRateUs(appURL);
 			// Resetting to 3 rather than 0 means the prompt returns after five more launches, when
 			// the count reaches 8 again.
 			PreferenceManager.launchCount = 3;
@@ -52,12 +52,12 @@ public class IOSManager : MonoBehaviour
 
 	public void ShowRateUs()
 	{
-		this.ShowRateUs(this.appURL);
+		ShowRateUs(appURL);
 	}
   
 	private void ShowRateUs(string appID)
 	{
-		this.ShowDialogWithYesNoButton("Rate Us", "Enjoying the game? Please take a moment to rate it.", "Rate", "Later", delegate (bool rate)
+		ShowDialogWithYesNoButton("Rate Us", "Enjoying the game? Please take a moment to rate it.", "Rate", "Later", delegate (bool rate)
 		{
 			if (rate)
 			{
